@@ -1,0 +1,33 @@
+using TMPro;
+using UnityEngine;
+
+
+    public class FindingMatchPanel : MonoBehaviour
+    {
+        [SerializeField] PanelScript loadingPanel;
+    // Start is called before the first frame update
+    void Start()
+    {
+        MultiplayerManager.Instance.OnChecngeState += OnChangeState;
+    }
+
+    void OnChangeState(MultiplayerManager.State previos, MultiplayerManager.State newsState)
+        {
+            print("OnChangeStateColled");
+        if (newsState == MultiplayerManager.State.lookingForGame)
+        {
+            loadingPanel.SetActive(true);
+            MainMenuManager.Instance.onlineMenu.SetActive(false);
+        }
+        else if (previos == MultiplayerManager.State.lookingForGame)
+        {
+            loadingPanel.SetActive(false);
+            MainMenuManager.Instance.onlineMenu.SetActive(true);
+        }
+        }
+
+    private void OnDisable()
+    {
+        MultiplayerManager.Instance.OnChecngeState-= OnChangeState;
+    }
+}
