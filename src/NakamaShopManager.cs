@@ -1,4 +1,5 @@
 using DG.Tweening;
+using Nakama.Helpers;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Threading.Tasks;
