@@ -59,7 +59,7 @@ public class LudoClient : MonoBehaviour
         isLocalGame = !MatchMaker.config.onlineGame;
         server = new LudoServer();
         server.onChangeMatchData += ReciveData;
-        var config = Match.matchMake[MatchMaker.config.MatchLenghtIndex].matchLenght;
+        var config = (MatchData.PlayerType[])Match.matchMake[MatchMaker.config.MatchLenghtIndex].matchLenght.Clone();
         if (MatchMaker.config.robotGame)
         {
             for (int i = 1; i < config.Length; i++)

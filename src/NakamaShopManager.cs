@@ -22,6 +22,7 @@ public class NakamaShopManager : MonoBehaviour
     {
         await MultiplayerManager.Instance.GetItems();
         await MultiplayerManager.Instance.GetInventory();
+        isDataTaken = true;
         tabGroup.Show();
     }
 

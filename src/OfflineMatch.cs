@@ -24,6 +24,7 @@ public class OfflineMatch : MonoBehaviour
     {
         MatchMaker.config.MatchLenghtIndex = matchLenght;
         MatchMaker.config.robotGame = robotGame.isOn;
+        MatchMaker.config.onlineGame = false;
         GameManager.Instance.StartGame();
     }
 

@@ -14,43 +14,36 @@ namespace NakamaServer
         public int type;
     }
 
-    public class ShopItem
+    public class ShopItem : Item
     {
-        public int id;
         public string name;
         public int price;
-        public int type;
     }
 
     public class User
     {
-        public string Id;
-        public string Username;
-        public string DisplayName;
+        public string Id, Username, DisplayName;
         public int Coins = Game.StartCoins;
         public List<Item> Owned = new List<Item>();
         public Dictionary<int, int> Equipped = new Dictionary<int, int>();
         public int Wins;
-        public long CreateTime;
-        public long UpdateTime;
+        public long CreateTime, UpdateTime;
     }
 
-    public class RpcException : Exception
+    // An RPC error, answered with an HTTP status and a Nakama error code.
+    public class RpcException(int status, int code, string message) : Exception(message)
     {
-        public readonly int Status;
-        public readonly int Code;
-
-        public RpcException(int status, int code, string message) : base(message)
-        {
-            Status = status;
-            Code = code;
-        }
+        public readonly int Status = status;
+        public readonly int Code = code;
     }
 
     public class Game
     {
         public const int StartCoins = 1000;
-        public static readonly List<ShopItem> Shop = MakeShop();
+        static readonly string[] TypeNames = { "Dice", "Ring", "Middle" };
+        static readonly int[] Prices = { 0, 100, 300 };
+        public static readonly List<ShopItem> Shop = (from type in new[] { 1, 2, 3 } from id in new[] { 1, 2, 3 }
+            select new ShopItem { id = id, type = type, name = TypeNames[type - 1] + " " + id, price = Prices[id - 1] }).ToList();
 
         // One lock for all users and matches.
         public readonly object Lock = new object();
@@ -63,35 +56,16 @@ namespace NakamaServer
             Matches = new Matches(this);
         }
 
-        static List<ShopItem> MakeShop()
-        {
-            var shop = new List<ShopItem>();
-            string[] names = { "Dice", "Ring", "Middle" };
-            int[] prices = { 0, 100, 300 };
-            for (int type = 1; type <= 3; type++)
-            {
-                for (int id = 1; id <= 3; id++)
-                {
-                    shop.Add(new ShopItem { id = id, name = names[type - 1] + " " + id, price = prices[id - 1], type = type });
-                }
-            }
-            return shop;
-        }
-
-        // The user for a login ("device:..." or "custom:..."), made on first sign-in when create is set.
-        public User SignIn(string login, string username, bool create, out bool created)
+        // The user for a login ("device:..." or "custom:..."), made on the first sign-in.
+        public User SignIn(string login, string username, out bool created)
         {
             lock (Lock)
             {
                 created = false;
                 if (usersByLogin.TryGetValue(login, out User user)) return user;
-                if (!create) return null;
 
                 string id = Guid.NewGuid().ToString();
-                if (string.IsNullOrEmpty(username) || users.Any(u => u.Username == username))
-                {
-                    username = "user" + id.Substring(0, 8);
-                }
+                if (string.IsNullOrEmpty(username) || users.Any(u => u.Username == username)) username = "user" + id.Substring(0, 8);
                 long now = Now();
                 user = new User { Id = id, Username = username, DisplayName = username, CreateTime = now, UpdateTime = now };
                 for (int type = 1; type <= 3; type++)
@@ -108,25 +82,13 @@ namespace NakamaServer
 
         public User FindUser(string id)
         {
-            lock (Lock)
-            {
-                return users.Find(u => u.Id == id);
-            }
+            lock (Lock) return users.Find(u => u.Id == id);
         }
 
         // Runs an RPC; the payload and the answer are JSON.
         public string Rpc(User user, string id, string payload)
         {
-            JObject input;
-            try
-            {
-                input = string.IsNullOrWhiteSpace(payload) ? new JObject() : JToken.Parse(payload) as JObject ?? new JObject();
-            }
-            catch (JsonException)
-            {
-                throw new RpcException(400, 3, "The payload is not JSON.");
-            }
-
+            JObject input = string.IsNullOrWhiteSpace(payload) ? new JObject() : JToken.Parse(payload) as JObject ?? new JObject();
             lock (Lock)
             {
                 switch (id)
@@ -152,12 +114,7 @@ namespace NakamaServer
                 userId = user.Id,
                 username = user.Username,
                 displayName = user.DisplayName,
-                avatarUrl = "",
-                langTag = "en",
-                location = "",
-                timezone = "",
                 metadata = new { equipment = user.Equipped.Select(e => new Item { id = e.Value, type = e.Key }) },
-                edgeCount = 0,
                 createTime = user.CreateTime,
                 updateTime = user.UpdateTime,
                 online = true
@@ -187,12 +144,7 @@ namespace NakamaServer
 
         static object BuyResult(int resultType, User user, List<ShopItem> bought)
         {
-            return new
-            {
-                result_type = resultType,
-                new_coin = user.Coins,
-                items_boughts = bought.Select(s => new { itemType = s.type, itemId = s.id })
-            };
+            return new { result_type = resultType, new_coin = user.Coins, items_boughts = bought.Select(s => new { itemType = s.type, itemId = s.id }) };
         }
 
         // {id, type}: wears an owned item.
@@ -202,8 +154,7 @@ namespace NakamaServer
             int type = (int?)input["type"] ?? 0;
             if (!Owns(user, type, id))
             {
-                Item current = user.Equipped.TryGetValue(type, out int currentId) ? new Item { id = currentId, type = type } : null;
-                return new { success = false, equippedItem = current, error = "Item " + id + " of type " + type + " is not owned." };
+                return new { success = false, equippedItem = (Item)null, error = "Item " + id + " of type " + type + " is not owned." };
             }
             user.Equipped[type] = id;
             user.UpdateTime = Now();
@@ -224,13 +175,8 @@ namespace NakamaServer
         object Records(JObject input)
         {
             int size = (int?)input["bucketSize"] ?? 10;
-            return users.OrderByDescending(u => u.Wins).Take(Math.Max(size, 0)).Select((u, i) => new
-            {
-                userId = u.Id,
-                displayName = u.DisplayName,
-                rank = i + 1,
-                score = u.Wins
-            });
+            return users.OrderByDescending(u => u.Wins).Take(Math.Max(size, 0))
+                .Select((u, i) => new { userId = u.Id, displayName = u.DisplayName, rank = i + 1, score = u.Wins });
         }
 
         static bool Owns(User user, int type, int id) => user.Owned.Any(o => o.type == type && o.id == id);

@@ -18,136 +18,104 @@ namespace NakamaServer
         public Connection[] Seats = new Connection[Matches.PlayersPerMatch];
     }
 
-    public class Matches
+    // The callers hold game.Lock.
+    public class Matches(Game game)
     {
         public const int PlayersPerMatch = 2;
         public const int TurnSeconds = 20;
 
         // Match data op codes.
-        public const long OpStart = 1;
-        public const long OpUpdate = 2;
-        public const long OpMessage = 3;
-        public const long OpMove = 4;
-        public const long OpCustom = 6;
-        public const long OpLeave = 7;
+        public const long OpStart = 1, OpUpdate = 2, OpMessage = 3, OpMove = 4, OpCustom = 6, OpLeave = 7;
 
-        readonly Game game;
         readonly List<Match> matches = new List<Match>();
-
-        public Matches(Game game)
-        {
-            this.game = game;
-        }
 
         // An open match of this type that has not started, is not full and does not hold the user; else a new one.
         public string Find(User user, int type)
         {
-            lock (game.Lock)
+            Match match = matches.Find(m => m.Type == type && !m.Started && m.Seats.Contains(null)
+                && !m.Seats.Any(s => s != null && s.User == user));
+            if (match == null)
             {
-                Match match = matches.Find(m => m.Type == type && !m.Started && m.Seats.Contains(null)
-                    && !m.Seats.Any(s => s != null && s.User == user));
-                if (match == null)
-                {
-                    match = new Match { Id = Guid.NewGuid() + ".nakama", Type = type };
-                    matches.Add(match);
-                }
-                return match.Id;
+                match = new Match { Id = Guid.NewGuid() + ".nakama", Type = type };
+                matches.Add(match);
             }
+            return match.Id;
         }
 
         public void Join(Connection connection, string matchId, string cid)
         {
-            lock (game.Lock)
+            Match match = matches.Find(m => m.Id == matchId);
+            if (match == null)
             {
-                Match match = matches.Find(m => m.Id == matchId);
-                if (match == null)
+                connection.Send(Realtime.Error(cid, Realtime.MatchNotFound, "Match not found."));
+                return;
+            }
+            if (!match.Seats.Contains(connection))
+            {
+                int seat = Array.IndexOf(match.Seats, null);
+                if (match.Started || seat < 0)
                 {
-                    connection.Send(Realtime.Error(cid, Realtime.MatchNotFound, "Match not found."));
+                    connection.Send(Realtime.Error(cid, Realtime.MatchJoinRejected, "Match is full."));
                     return;
                 }
-                if (!match.Seats.Contains(connection))
-                {
-                    int seat = Array.IndexOf(match.Seats, null);
-                    if (match.Started || seat < 0)
-                    {
-                        connection.Send(Realtime.Error(cid, Realtime.MatchJoinRejected, "Match is full."));
-                        return;
-                    }
-                    match.Seats[seat] = connection;
-                }
-                connection.Send(new JObject
-                {
-                    ["cid"] = cid,
-                    ["match"] = new JObject
-                    {
-                        ["match_id"] = match.Id,
-                        ["authoritative"] = true,
-                        ["label"] = new JObject { ["type"] = match.Type }.ToString(Formatting.None),
-                        ["size"] = match.Seats.Count(s => s != null),
-                        ["presences"] = new JArray(match.Seats.Where(s => s != null && s != connection).Select(s => s.Presence())),
-                        ["self"] = connection.Presence()
-                    }
-                });
-                if (!match.Started && !match.Seats.Contains(null)) StartMatch(match);
+                match.Seats[seat] = connection;
             }
+            connection.Send(new JObject
+            {
+                ["cid"] = cid,
+                ["match"] = new JObject
+                {
+                    ["match_id"] = match.Id,
+                    ["authoritative"] = true,
+                    ["label"] = new JObject { ["type"] = match.Type }.ToString(Formatting.None),
+                    ["size"] = match.Seats.Count(s => s != null),
+                    ["presences"] = new JArray(match.Seats.Where(s => s != null && s != connection).Select(s => s.Presence())),
+                    ["self"] = connection.Presence()
+                }
+            });
+            if (!match.Started && !match.Seats.Contains(null)) StartMatch(match);
         }
 
-        // match_leave.
+        // match_leave, or with no match id (a closed socket) every match the connection sits in.
         public void Leave(Connection connection, string matchId)
         {
-            lock (game.Lock)
+            foreach (Match match in matches.Where(m => (matchId == null || m.Id == matchId) && m.Seats.Contains(connection)).ToList())
             {
-                Match match = matches.Find(m => m.Id == matchId);
-                if (match != null) LeaveSeat(match, connection);
-            }
-        }
-
-        // A closed socket leaves every match it sits in.
-        public void Disconnected(Connection connection)
-        {
-            lock (game.Lock)
-            {
-                foreach (Match match in matches.Where(m => m.Seats.Contains(connection)).ToList())
-                {
-                    LeaveSeat(match, connection);
-                }
+                LeaveSeat(match, connection);
             }
         }
 
         // match_data_send from a player.
         public void Receive(Connection connection, string matchId, long opCode, string data)
         {
-            lock (game.Lock)
-            {
-                Match match = matches.Find(m => m.Id == matchId);
-                int seat = match == null ? -1 : Array.IndexOf(match.Seats, connection);
-                if (seat < 0) return;
+            Match match = matches.Find(m => m.Id == matchId);
+            int seat = match == null ? -1 : Array.IndexOf(match.Seats, connection);
+            if (seat < 0) return;
 
-                if (opCode == OpMessage)
+            if (opCode == OpMessage)
+            {
+                foreach (Connection other in match.Seats.Where(s => s != null && s != connection))
                 {
-                    foreach (Connection other in match.Seats.Where(s => s != null && s != connection))
-                    {
-                        other.Send(Realtime.MatchDataPush(match.Id, OpMessage, data, connection));
-                    }
+                    other.Send(Realtime.MatchDataPush(match.Id, OpMessage, data, connection));
                 }
-                else if (opCode == OpMove && match.Started)
+            }
+            else if (opCode == OpMove && match.Started)
+            {
+                MakeMove(match, seat, JsonConvert.DeserializeObject<MoveMessage>(data));
+            }
+            else if (opCode == OpCustom && match.Started)
+            {
+                MatchData board = JsonConvert.DeserializeObject<MatchData>(data);
+                for (int i = 0; i < board.match_players.Length; i++)
                 {
-                    MakeMove(match, seat, JsonConvert.DeserializeObject<MoveMessage>(data));
+                    board.match_players[i].player_id = match.Board.match_players[i].player_id;
                 }
-                else if (opCode == OpCustom && match.Started)
-                {
-                    MatchData board = JsonConvert.DeserializeObject<MatchData>(data);
-                    for (int i = 0; i < board.match_players.Length; i++)
-                    {
-                        board.match_players[i].player_id = match.Board.match_players[i].player_id;
-                    }
-                    match.Board = board;
-                    SendBoard(match, OpUpdate);
-                }
-                else if (opCode == OpLeave)
-                {
-                    LeaveSeat(match, connection);
-                }
+                match.Board = board;
+                SendBoard(match, OpUpdate);
+            }
+            else if (opCode == OpLeave)
+            {
+                LeaveSeat(match, connection);
             }
         }
 

@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -19,23 +18,20 @@ public static class NakamaStandIn
     public const string DefaultHost = "127.0.0.1";
     public const int DefaultPort = 7350;
 
-    // Command line: --port N (or NAKAMA_PORT), --host H (or NAKAMA_HOST).
+    // Command line: --port N (or NAKAMA_PORT) and --host H (or NAKAMA_HOST).
     public static void Main(string[] args)
     {
         string host = Environment.GetEnvironmentVariable("NAKAMA_HOST") ?? DefaultHost;
-        string portText = Environment.GetEnvironmentVariable("NAKAMA_PORT");
+        string port = Environment.GetEnvironmentVariable("NAKAMA_PORT") ?? DefaultPort.ToString();
         for (int i = 0; i + 1 < args.Length; i++)
         {
-            if (args[i] == "--port") portText = args[i + 1];
+            if (args[i] == "--port") port = args[i + 1];
             if (args[i] == "--host") host = args[i + 1];
         }
-        int port = string.IsNullOrEmpty(portText) ? DefaultPort : int.Parse(portText);
-
-        WebApplication app = Start(port, host);
-        app.WaitForShutdown();
+        Start(int.Parse(port), host).WaitForShutdown();
     }
 
-    // Starts a server with its own empty data; stop it with StopAsync or DisposeAsync.
+    // Starts a server with its own empty data and returns once it listens; stop it with StopAsync.
     public static WebApplication Start(int port, string host = DefaultHost)
     {
         WebApplicationBuilder builder = WebApplication.CreateSlimBuilder();
@@ -49,33 +45,25 @@ public static class NakamaStandIn
         app.MapPost("/v2/account/authenticate/custom", context => Authenticate(context, game, "custom"));
         app.MapPost("/v2/rpc/{id}", context => Rpc(context, game));
         app.Map("/ws", context => Realtime.Run(context, game, app.Lifetime.ApplicationStopping));
-
         app.Start();
         Console.WriteLine("Nakama stand-in listening on " + app.Urls.First());
         return app;
     }
 
-    // Body {"id": ...}; query create and username. Answers {token, refresh_token, created}.
+    // Body {"id": ...}, query username (optional); answers {token, refresh_token, created}.
     static async Task Authenticate(HttpContext context, Game game, string kind)
     {
-        JObject body = await ReadBody(context) as JObject;
-        string id = (string)body?["id"];
+        string id = (string)((await ReadBody(context)) as JObject)?["id"];
         if (string.IsNullOrEmpty(id))
         {
             await WriteError(context, 400, 3, "An id is required.");
             return;
         }
-        bool create = context.Request.Query["create"] != "false";
-        User user = game.SignIn(kind + ":" + id, context.Request.Query["username"], create, out bool created);
-        if (user == null)
-        {
-            await WriteError(context, 404, 5, "User account not found.");
-            return;
-        }
+        User user = game.SignIn(kind + ":" + id, context.Request.Query["username"], out bool created);
         await WriteJson(context, 200, new JObject
         {
-            ["token"] = Tokens.Make(user, 24 * 3600),
-            ["refresh_token"] = Tokens.Make(user, 7 * 24 * 3600),
+            ["token"] = MakeToken(user, 24 * 3600),
+            ["refresh_token"] = MakeToken(user, 7 * 24 * 3600),
             ["created"] = created
         });
     }
@@ -84,7 +72,7 @@ public static class NakamaStandIn
     static async Task Rpc(HttpContext context, Game game)
     {
         string authorization = context.Request.Headers.Authorization.ToString();
-        User user = authorization.StartsWith("Bearer ") ? Tokens.Read(game, authorization.Substring(7)) : null;
+        User user = authorization.StartsWith("Bearer ") ? UserOf(game, authorization.Substring(7)) : null;
         if (user == null)
         {
             await WriteError(context, 401, 16, "Auth token invalid.");
@@ -95,30 +83,19 @@ public static class NakamaStandIn
         string payload = body == null ? "" : body.Type == JTokenType.String ? (string)body : body.ToString(Formatting.None);
         try
         {
-            string result = game.Rpc(user, id, payload);
-            await WriteJson(context, 200, new JObject { ["id"] = id, ["payload"] = result });
-        }
-        catch (RpcException e)
-        {
-            await WriteError(context, e.Status, e.Code, e.Message);
+            await WriteJson(context, 200, new JObject { ["id"] = id, ["payload"] = game.Rpc(user, id, payload) });
         }
         catch (Exception e)
         {
-            await WriteError(context, 400, 13, e.Message);
+            var error = e as RpcException ?? new RpcException(400, 3, e.Message);
+            await WriteError(context, error.Status, error.Code, error.Message);
         }
     }
 
     static async Task<JToken> ReadBody(HttpContext context)
     {
         string text = await new StreamReader(context.Request.Body).ReadToEndAsync();
-        try
-        {
-            return string.IsNullOrWhiteSpace(text) ? null : JToken.Parse(text);
-        }
-        catch (JsonException)
-        {
-            return new JValue(text);
-        }
+        return string.IsNullOrWhiteSpace(text) ? null : JToken.Parse(text);
     }
 
     static Task WriteJson(HttpContext context, int status, JObject json)
@@ -128,58 +105,45 @@ public static class NakamaStandIn
         return context.Response.WriteAsync(json.ToString(Formatting.None));
     }
 
-    // Nakama's error shape, which the client turns into an ApiResponseException.
+    // Nakama's error shape, which the client raises as an ApiResponseException.
     static Task WriteError(HttpContext context, int status, int code, string message)
     {
         return WriteJson(context, status, new JObject { ["error"] = message, ["message"] = message, ["code"] = code });
     }
-}
 
-namespace NakamaServer
-{
-    // JWT-shaped session tokens: the client reads uid, usn and exp from the payload. The signature is not checked.
-    public static class Tokens
+    // JWT-shaped session tokens: the client reads uid, usn and exp from the payload. There is no real signature.
+    static string MakeToken(User user, int lifetimeSeconds)
     {
-        static readonly byte[] Key = Encoding.UTF8.GetBytes("nakama-stand-in");
-
-        public static string Make(User user, int lifetimeSeconds)
+        long now = Game.Now();
+        string payload = new JObject
         {
-            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            string header = Encode(new JObject { ["alg"] = "HS256", ["typ"] = "JWT" });
-            string payload = Encode(new JObject
-            {
-                ["tid"] = Guid.NewGuid().ToString(),
-                ["uid"] = user.Id,
-                ["usn"] = user.Username,
-                ["vrs"] = new JObject(),
-                ["exp"] = now + lifetimeSeconds,
-                ["iat"] = now
-            });
-            using var hmac = new HMACSHA256(Key);
-            string signature = Base64Url(hmac.ComputeHash(Encoding.UTF8.GetBytes(header + "." + payload)));
-            return header + "." + payload + "." + signature;
-        }
+            ["tid"] = Guid.NewGuid().ToString(),
+            ["uid"] = user.Id,
+            ["usn"] = user.Username,
+            ["vrs"] = new JObject(),
+            ["exp"] = now + lifetimeSeconds,
+            ["iat"] = now
+        }.ToString(Formatting.None);
+        return Base64Url("{\"alg\":\"none\",\"typ\":\"JWT\"}") + "." + Base64Url(payload) + ".stand-in";
+    }
 
-        // The user the token belongs to, or null.
-        public static User Read(Game game, string token)
+    static string Base64Url(string text)
+    {
+        return Convert.ToBase64String(Encoding.UTF8.GetBytes(text)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+    }
+
+    // The user a token belongs to, or null.
+    internal static User UserOf(Game game, string token)
+    {
+        try
         {
-            string[] parts = (token ?? "").Split('.');
-            if (parts.Length != 3) return null;
-            try
-            {
-                string text = parts[1].Replace('-', '+').Replace('_', '/');
-                text = text.PadRight((text.Length + 3) / 4 * 4, '=');
-                JObject payload = JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(text)));
-                return game.FindUser((string)payload["uid"]);
-            }
-            catch (Exception)
-            {
-                return null;
-            }
+            string text = token.Split('.')[1].Replace('-', '+').Replace('_', '/');
+            text = text.PadRight((text.Length + 3) / 4 * 4, '=');
+            return game.FindUser((string)JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(text)))["uid"]);
         }
-
-        static string Encode(JObject json) => Base64Url(Encoding.UTF8.GetBytes(json.ToString(Formatting.None)));
-
-        static string Base64Url(byte[] bytes) => Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        catch (Exception)
+        {
+            return null;
+        }
     }
 }

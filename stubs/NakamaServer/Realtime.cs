@@ -1,5 +1,6 @@
 // A stand-in for the game's Nakama server, written for this project: the realtime socket at /ws (JSON envelopes).
 using System;
+using System.IO;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
@@ -11,24 +12,18 @@ using Newtonsoft.Json.Linq;
 
 namespace NakamaServer
 {
-    // One open socket. Sends go through a queue that a single writer drains, so one write runs at a time.
-    public class Connection
+    // One open socket. Sends go into a queue that a single writer drains, so one write runs at a time.
+    public class Connection(User user, WebSocket socket)
     {
         public readonly string SessionId = Guid.NewGuid().ToString();
-        public readonly User User;
-        readonly WebSocket socket;
+        public readonly User User = user;
         readonly Channel<string> outbox = Channel.CreateUnbounded<string>();
-
-        public Connection(User user, WebSocket socket)
-        {
-            User = user;
-            this.socket = socket;
-        }
 
         public void Send(JObject envelope) => outbox.Writer.TryWrite(envelope.ToString(Formatting.None));
 
-        public void Close() => outbox.Writer.TryComplete();
+        public JObject Presence() => new JObject { ["user_id"] = User.Id, ["session_id"] = SessionId, ["username"] = User.Username };
 
+        // Writes until Close, then closes the socket.
         public async Task WriteAll()
         {
             try
@@ -37,33 +32,26 @@ namespace NakamaServer
                 {
                     await socket.SendAsync(Encoding.UTF8.GetBytes(text), WebSocketMessageType.Text, true, CancellationToken.None);
                 }
+                await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
             }
             catch (Exception)
             {
-                // The socket went away; the reader loop cleans up.
+                // The socket is already gone.
             }
         }
 
-        public JObject Presence() => new JObject
-        {
-            ["user_id"] = User.Id,
-            ["session_id"] = SessionId,
-            ["username"] = User.Username
-        };
+        public void Close() => outbox.Writer.TryComplete();
     }
 
     public static class Realtime
     {
-        // Realtime error codes from Nakama's API documentation.
-        public const int UnrecognizedPayload = 1;
-        public const int BadInput = 3;
-        public const int MatchNotFound = 4;
-        public const int MatchJoinRejected = 5;
+        // Realtime error codes, as Nakama's API documentation lists them.
+        public const int UnrecognizedPayload = 1, MatchNotFound = 4, MatchJoinRejected = 5;
 
         public static async Task Run(HttpContext context, Game game, CancellationToken stopping)
         {
-            User user = Tokens.Read(game, context.Request.Query["token"]);
-            if (!context.WebSockets.IsWebSocketRequest || user == null)
+            User user = NakamaStandIn.UserOf(game, context.Request.Query["token"]);
+            if (user == null || !context.WebSockets.IsWebSocketRequest)
             {
                 context.Response.StatusCode = user == null ? 401 : 400;
                 return;
@@ -78,48 +66,38 @@ namespace NakamaServer
                 {
                     try
                     {
-                        Handle(game, connection, JObject.Parse(text));
+                        JObject envelope = JObject.Parse(text);
+                        lock (game.Lock) Handle(game, connection, envelope);
                     }
                     catch (Exception e)
                     {
-                        Console.WriteLine("Nakama stand-in: message failed: " + e.Message);
+                        Console.WriteLine("Nakama stand-in: a message failed: " + e.Message);
                     }
                 }
             }
             catch (Exception)
             {
-                // A dropped socket or a stopping server ends the loop.
+                // A dropped socket or a stopping server.
             }
-            game.Matches.Disconnected(connection);
+            lock (game.Lock) game.Matches.Leave(connection, null);
             connection.Close();
             await writer;
-            if (socket.State == WebSocketState.Open || socket.State == WebSocketState.CloseReceived)
-            {
-                try
-                {
-                    await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
-                }
-                catch (Exception)
-                {
-                }
-            }
         }
 
         // One whole text message, or null when the client closes.
         static async Task<string> Receive(WebSocket socket, CancellationToken stopping)
         {
             var buffer = new byte[8192];
-            var text = new StringBuilder();
-            var decoder = Encoding.UTF8.GetDecoder();
-            var chars = new char[8192];
-            while (true)
+            var message = new MemoryStream();
+            WebSocketReceiveResult result;
+            do
             {
-                WebSocketReceiveResult result = await socket.ReceiveAsync(buffer, stopping);
+                result = await socket.ReceiveAsync(buffer, stopping);
                 if (result.MessageType == WebSocketMessageType.Close) return null;
-                int count = decoder.GetChars(buffer, 0, result.Count, chars, 0, result.EndOfMessage);
-                text.Append(chars, 0, count);
-                if (result.EndOfMessage) return text.ToString();
+                message.Write(buffer, 0, result.Count);
             }
+            while (!result.EndOfMessage);
+            return Encoding.UTF8.GetString(message.ToArray());
         }
 
         static void Handle(Game game, Connection connection, JObject envelope)
@@ -136,22 +114,8 @@ namespace NakamaServer
             }
             else if (envelope["match_data_send"] is JObject send)
             {
-                string data = (string)send["data"];
-                string text = Encoding.UTF8.GetString(Convert.FromBase64String(data ?? ""));
-                game.Matches.Receive(connection, (string)send["match_id"], (long)send["op_code"], text);
-            }
-            else if (envelope["rpc"] is JObject rpc)
-            {
-                string id = (string)rpc["id"];
-                try
-                {
-                    string payload = game.Rpc(connection.User, id, (string)rpc["payload"]);
-                    connection.Send(new JObject { ["cid"] = cid, ["rpc"] = new JObject { ["id"] = id, ["payload"] = payload } });
-                }
-                catch (Exception e)
-                {
-                    connection.Send(Error(cid, BadInput, e.Message));
-                }
+                string data = Encoding.UTF8.GetString(Convert.FromBase64String((string)send["data"] ?? ""));
+                game.Matches.Receive(connection, (string)send["match_id"], (long)send["op_code"], data);
             }
             else if (cid != null)
             {
@@ -159,24 +123,23 @@ namespace NakamaServer
             }
         }
 
-        public static JObject Error(string cid, int code, string message) => new JObject
+        public static JObject Error(string cid, int code, string message)
         {
-            ["cid"] = cid,
-            ["error"] = new JObject { ["code"] = code, ["message"] = message }
-        };
+            return new JObject { ["cid"] = cid, ["error"] = new JObject { ["code"] = code, ["message"] = message } };
+        }
 
-        // A match_data push; presence is the sender's when a player's message is passed on, none from the server.
+        // A match_data push; presence is the sender when a player's message is passed on, none for the server's own.
         public static JObject MatchDataPush(string matchId, long opCode, string data, Connection from)
         {
-            var matchData = new JObject
+            var push = new JObject
             {
                 ["match_id"] = matchId,
                 ["op_code"] = opCode.ToString(),
                 ["data"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(data)),
                 ["reliable"] = true
             };
-            if (from != null) matchData["presence"] = from.Presence();
-            return new JObject { ["match_data"] = matchData };
+            if (from != null) push["presence"] = from.Presence();
+            return new JObject { ["match_data"] = push };
         }
     }
 }

@@ -417,8 +417,9 @@ namespace UnityEngine
             if (type.IsPrimitive || type.IsEnum || type.IsValueType || !type.IsDefined(typeof(SerializableAttribute), false))
                 return value;
             var clone = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-            foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                f.SetValue(clone, CopyValue(f.GetValue(value), map));
+            for (var t = type; t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(clone, CopyValue(f.GetValue(value), map));
             return clone;
         }
 

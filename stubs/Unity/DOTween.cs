@@ -116,13 +116,27 @@ namespace DG.Tweening
 
         internal float Progress(float t) => Eased(t);
 
-        protected override void Begin() => begin();
+        protected override void Begin() => Safely(begin);
 
         protected override void Render(float t)
         {
             if (target is UnityEngine.Object o && !o)
                 return; // the target was destroyed
-            render(t);
+            Safely(() => render(t));
+        }
+
+        /// <summary>A tween whose target can't be read or set is killed, and its sequence goes on.</summary>
+        void Safely(Action step)
+        {
+            try
+            {
+                step();
+            }
+            catch (NullReferenceException e)
+            {
+                Debug.LogWarning("tween target missing, tween killed: " + e.Message);
+                killed = true;
+            }
         }
 
         protected override void Restart() => restart();

@@ -51,6 +51,20 @@ namespace UnityEngine
             return go;
         }
 
+        /// <summary>The live root objects, in the order they were made.</summary>
+        public static IEnumerable<GameObject> Roots() => GameObject.all.Where(g => g.isLive && g.transform.parent == null).ToList();
+
+        /// <summary>Ends everything that runs, scenes and kept objects alike, as a new start of the player does.</summary>
+        public static void Reset()
+        {
+            foreach (var go in Roots())
+                Object.Destroy(go);
+            routines.Clear();
+            destroys.Clear();
+            pendingScene = null;
+            QuitRequested = false;
+        }
+
         public static void PressKey(KeyCode key) => Input.pressed.Add(key);
 
         public static void SetMousePosition(Vector3 screenPoint) => Input.mousePosition = screenPoint;

@@ -20,7 +20,16 @@ namespace UnityEngine.Events
         protected void Fire(params object[] args)
         {
             foreach (var d in listeners.ToArray())
-                d.DynamicInvoke(args);
+            {
+                try
+                {
+                    d.DynamicInvoke(args);
+                }
+                catch (System.Reflection.TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException);
+                }
+            }
         }
         public void RemoveAllListeners() => listeners.Clear();
     }
