@@ -30,6 +30,7 @@ namespace Nakama.Helpers
         public Action onDisconnected;
 
         IClient client;
+        int signIns;
         public ISession Session { get; private set; }
         public ISocket Socket { get; private set; }
 
@@ -50,28 +51,42 @@ namespace Nakama.Helpers
 
         async void Login(Func<IClient, Task<ISession>> authenticate)
         {
+            // The latest sign-in wins: one that a newer sign-in overtook stops where it is.
+            int attempt = ++signIns;
+            var newClient = new Client(connectionData.scheme, connectionData.host, connectionData.port, connectionData.serverKey);
+            ISession session;
             try
             {
-                client = new Client(connectionData.scheme, connectionData.host, connectionData.port, connectionData.serverKey);
-                Session = await authenticate(client);
+                session = await authenticate(newClient);
             }
             catch (Exception e)
             {
-                ErrorHandler.Instance.ShowError(new ServerException(ServerException.ErrorCode.LoginError, e.Message));
+                if (attempt == signIns)
+                    ErrorHandler.Instance.ShowError(new ServerException(ServerException.ErrorCode.LoginError, e.Message));
                 return;
             }
+            if (attempt != signIns)
+                return;
+            var socket = Nakama.Socket.From(newClient, new MainThreadSocketAdapter(new WebSocketStdlibAdapter(Nakama.Socket.DefaultSendTimeout, 256 * 1024), SynchronizationContext.Current));
             try
             {
-                var adapter = new MainThreadSocketAdapter(new WebSocketStdlibAdapter(Nakama.Socket.DefaultSendTimeout, 256 * 1024), SynchronizationContext.Current);
-                Socket = Nakama.Socket.From(client, adapter);
-                Socket.Closed += reason => onDisconnected?.Invoke();
-                await Socket.ConnectAsync(Session, true);
+                await socket.ConnectAsync(session, true);
             }
             catch (Exception e)
             {
-                ErrorHandler.Instance.ShowError(new ServerException(ServerException.ErrorCode.ConnectionError, e.Message));
+                if (attempt == signIns)
+                    ErrorHandler.Instance.ShowError(new ServerException(ServerException.ErrorCode.ConnectionError, e.Message));
                 return;
             }
+            if (attempt != signIns)
+            {
+                _ = socket.CloseAsync();
+                return;
+            }
+            client = newClient;
+            Session = session;
+            Socket = socket;
+            Socket.Closed += reason => onDisconnected?.Invoke();
             onConnected?.Invoke();
         }
 

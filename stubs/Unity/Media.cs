@@ -16,19 +16,19 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
+        [field: SerializeField] public bool enabled { get; set; } = true;
     }
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
+        [field: SerializeField] public Sprite sprite { get; set; }
+        [field: SerializeField] public Color color { get; set; } = Color.white;
     }
 
     public class AudioSource : Behaviour
     {
-        public float volume { get; set; } = 1f;
-        public AudioClip clip { get; set; }
+        [field: SerializeField] public float volume { get; set; } = 1f;
+        [field: SerializeField] public AudioClip clip { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;

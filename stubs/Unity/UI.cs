@@ -70,23 +70,23 @@ namespace UnityEngine.UI
 
     public class Graphic : Behaviour
     {
-        public Color color { get; set; } = Color.white;
+        [field: SerializeField] public Color color { get; set; } = Color.white;
     }
 
     public class Image : Graphic
     {
-        public Sprite sprite { get; set; }
-        public float fillAmount { get; set; } = 1f;
+        [field: SerializeField] public Sprite sprite { get; set; }
+        [field: SerializeField] public float fillAmount { get; set; } = 1f;
     }
 
     public class Text : Graphic
     {
-        public virtual string text { get; set; } = "";
+        [field: UnityEngine.SerializeField] public virtual string text { get; set; } = "";
     }
 
     public class Selectable : Behaviour
     {
-        public bool interactable { get; set; } = true;
+        [field: SerializeField] public bool interactable { get; set; } = true;
     }
 
     public class Button : Selectable
@@ -145,7 +145,7 @@ namespace UnityEngine.UI
 
     public class HorizontalLayoutGroup : Behaviour
     {
-        public float spacing { get; set; }
+        [field: SerializeField] public float spacing { get; set; }
     }
 }
 
@@ -163,14 +163,14 @@ namespace TMPro
 {
     public class TMP_Text : UnityEngine.UI.Graphic
     {
-        public virtual string text { get; set; } = "";
+        [field: UnityEngine.SerializeField] public virtual string text { get; set; } = "";
     }
 
     public class TextMeshProUGUI : TMP_Text { }
 
     public class TMP_InputField : UnityEngine.UI.Selectable
     {
-        public string text { get; set; } = "";
+        [field: UnityEngine.SerializeField] public string text { get; set; } = "";
     }
 }
 
@@ -198,7 +198,7 @@ namespace UPersian.Components
     /// <summary>A Text that keeps what was set in BaseText and shows it fixed for right-to-left.</summary>
     public class RtlText : UnityEngine.UI.Text
     {
-        public string BaseText { get; private set; } = "";
+        [field: UnityEngine.SerializeField] public string BaseText { get; private set; } = "";
 
         public override string text
         {
