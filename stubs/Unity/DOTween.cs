@@ -229,7 +229,16 @@ namespace DG.Tweening
                     active.Remove(t);
                     continue;
                 }
-                t.Tick(Time.deltaTime);
+                try
+                {
+                    t.Tick(Time.deltaTime);
+                }
+                catch (Exception e)
+                {
+                    // As DOTween's safe mode: what a callback throws is logged, and that tween ends.
+                    Debug.LogException(e);
+                    t.Kill();
+                }
                 if (t.killed || t.completed)
                     active.Remove(t);
             }

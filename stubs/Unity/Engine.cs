@@ -61,6 +61,7 @@ namespace UnityEngine
                 Object.Destroy(go);
             routines.Clear();
             destroys.Clear();
+            context.Clear();
             pendingScene = null;
             QuitRequested = false;
         }
@@ -269,6 +270,8 @@ namespace UnityEngine
             public override void Post(SendOrPostCallback d, object state) => queue.Enqueue((d, state));
 
             public override SynchronizationContext CreateCopy() => this;
+
+            public void Clear() => queue.Clear();
 
             public void Run()
             {
