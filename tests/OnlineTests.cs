@@ -95,16 +95,19 @@ public class OnlineTests
     }
 
     [Fact]
-    public void TheWeeklyTabListsRanksNamesAndScores()
+    public void TheWeeklyAndSeasonTabsListRanksNamesAndScores()
     {
         using var play = new Play();
         play.Await(NewClient(play).AuthenticateCustomAsync("rival"));
         play.Do("click LeaderboardButton");
-        string[] Rows() => Commands.Find("WeeklyPage").GetComponentsInChildren<LeaderboardItem>().Where(i => i.name == "LeaderboardItem(Clone)")
-            .Select(i => string.Join(" ", new[] { "Rank", "UserName", "Score" }.Select(n => i.transform.Find(n).GetComponent<TMP_Text>().text))).ToArray();
-        play.Until(() => Rows().Length == 2);
-        Assert.Equal($"1 {Mm.playerData.displayName} 0", Rows()[0]);
-        Assert.Matches("^2 user.+ 0$", Rows()[1]);
+        string[] Rows(string page) => Commands.Find(page)?.GetComponentsInChildren<LeaderboardItem>().Where(i => i.name == "LeaderboardItem(Clone)")
+            .Select(i => string.Join(" ", new[] { "Rank", "UserName", "Score" }.Select(n => i.transform.Find(n).GetComponent<TMP_Text>().text))).ToArray() ?? new string[0];
+        play.Until(() => Rows("WeeklyPage").Length == 2);
+        Assert.Equal($"1 {Mm.playerData.displayName} 0", Rows("WeeklyPage")[0]);
+        Assert.Matches("^2 user.+ 0$", Rows("WeeklyPage")[1]);
+        play.Do("click SeasonTab");
+        play.Until(() => Rows("SeasonPage").Length == 2);
+        Assert.False(play.Shown("WeeklyPage"));
     }
 
     // The shop selects its dice tab once its catalogue and inventory have come.
@@ -134,6 +137,11 @@ public class OnlineTests
         Assert.Equal(BuyResultType.CoinNotEnough, play.Await(shop.Buy(new(new() { new(ItemType.Dice, 3) }))).result_type);
         Assert.True(play.Await(shop.Equip(new EquipItem { id = 3, type = ItemType.PieceRing })).success);
         Assert.False(play.Await(shop.Equip(new EquipItem { id = 2, type = ItemType.PieceMiddle })).success);
+
+        var inspected = Commands.Named().First(n => n.go.name == "Inspect").go.transform.parent.GetComponent<Dice_Content>();
+        play.Do("click Inspect");
+        play.Frames(0.5f);
+        Assert.NotEqual(inspected.OriginalContentRotate, inspected.Content.transform.rotation);
 
         Wait(play, MainMenuManager.Instance.balance.UpdateBalance());
         play.Do("click " + ApplyOfDice(3));
