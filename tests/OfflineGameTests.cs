@@ -49,6 +49,13 @@ public class OfflineGameTests
         play.Until(() => server.data.turn == 1);
         // Nothing but the robot's own rolls brings the turn back to the player.
         play.Until(() => server.data.turn == 0 && LudoClient.instance.state == LudoClient.State.roling, 30);
+
+        // The next game without robots has none.
+        play.Do("click CloseMatchButton");
+        play.Do("click ConfirmClose");
+        play.Until(() => Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
+        StartOffline(play);
+        Assert.Equal(MatchData.PlayerType.active, LudoClient.instance.server.data.match_players[1].type);
     }
 
     [Fact]

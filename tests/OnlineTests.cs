@@ -161,6 +161,11 @@ public class OnlineTests
         play.Until(() => player.active_RingId == 2);
         Assert.Equal((900, 1), (player.coin, player.active_MiddleId));
         Assert.Contains(2, Mm.inventory.rings);
+
+        // Opened again, the shop shows its first tab.
+        play.Do("click ShopBack");
+        play.Do("click ShopButton");
+        Assert.True(play.Shown("DicePage") && !play.Shown("PiecesPage"));
     }
 
     // The second player: a plain Nakama client; its match data is collected off its socket thread.

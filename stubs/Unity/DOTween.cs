@@ -203,7 +203,7 @@ namespace DG.Tweening
     {
         internal static readonly List<Tween> active = new List<Tween>();
 
-        static DOTween() => Engine.Frame_Tweens += Update;
+        static DOTween() => Engine.TweenStep += Update;
 
         public static Sequence Sequence() => Register(new Sequence());
 

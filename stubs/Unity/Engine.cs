@@ -32,7 +32,7 @@ namespace UnityEngine
         static bool loading;
         static int? pendingScene;
 
-        public static event Action Frame_Tweens;
+        internal static event Action TweenStep;
         public static event Action Quit;
         public static bool QuitRequested { get; internal set; }
         public static int ActiveSceneIndex { get; private set; } = -1;
@@ -112,7 +112,7 @@ namespace UnityEngine
                 if (Time.time >= r.wakeAt)
                     Step(r);
             }
-            Frame_Tweens?.Invoke();
+            TweenStep?.Invoke();
 
             foreach (var d in destroys.Where(d => d.at <= Time.time).ToList())
             {
