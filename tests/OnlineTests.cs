@@ -237,6 +237,12 @@ public class OnlineTests
         play.Do("click CloseMatchButton");
         play.Do("click ConfirmClose");
         play.Until(() => o.Board.match_players[me].type == MatchData.PlayerType.offline && Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
+
+        // An offline game after it starts offline.
+        play.Do("click OfflineButton");
+        play.Do("click StartOffline");
+        play.Until(() => Engine.ActiveSceneIndex == 2 && LudoClient.instance?.state == LudoClient.State.roling);
+        Assert.True(LudoClient.instance.isLocalGame);
     }
 
     [Fact]
