@@ -85,6 +85,7 @@ public sealed class Play : IDisposable
     public void Dispose()
     {
         Engine.Reset();
+        File.Delete(Environment.GetEnvironmentVariable("PLAYERPREFS_PATH"));
         if (server != null)
             Task.Run(() => server.StopAsync()).Wait();
     }
