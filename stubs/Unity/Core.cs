@@ -189,7 +189,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get; set; } = "Untagged";
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
@@ -226,14 +225,11 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -257,8 +253,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
         public Quaternion rotation { get; set; } = Quaternion.identity;
-        public Quaternion localRotation { get => rotation; set => rotation = value; }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -268,8 +262,6 @@ namespace UnityEngine
 
         public Transform parent { get => _parent; set => SetParent(value); }
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
 
         public Transform Find(string n) => children.FirstOrDefault(c => c.name == n);
@@ -470,7 +462,6 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map, List<(Component, Component)> pairs)
         {
             var go = new GameObject(source.name);
-            GameObject.all.Remove(go);
             go.isAsset = true; // not live until the whole copy stands
             go.SetActive(source.activeSelf);
             map[source] = go;
@@ -493,7 +484,6 @@ namespace UnityEngine
                     copy = go.AddComponent(c.GetType());
                     if (c is Behaviour b)
                         ((Behaviour)copy).enabled = b.enabled;
-                    copy.tag = c.tag;
                 }
                 map[c] = copy;
                 pairs.Add((c, copy));
@@ -504,7 +494,6 @@ namespace UnityEngine
                 childCopy.transform.SetParent(go.transform, false);
                 childCopy.isAsset = false;
             }
-            GameObject.all.Add(go);
             go.isAsset = false;
             return go;
         }

@@ -11,9 +11,9 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-    public enum ShakeRandomnessMode { Full, Harmonic }
+    public enum Ease { Linear, OutQuad }
+    public enum RotateMode { Fast, FastBeyond360 }
+    public enum ShakeRandomnessMode { Full }
 
     public abstract class Tween
     {
@@ -26,16 +26,7 @@ namespace DG.Tweening
         int loop;
         float elapsed;
 
-        public bool IsActive() => !killed && !completed;
-
-        public void Kill(bool complete = false)
-        {
-            if (killed)
-                return;
-            if (complete && !completed)
-                GotoTime(loops < 0 ? duration : duration * loops);
-            killed = true;
-        }
+        public void Kill() => killed = true;
 
         internal void Tick(float dt) => GotoTime(elapsed += dt);
 
@@ -86,13 +77,7 @@ namespace DG.Tweening
         protected float Eased(float t)
         {
             float x = duration <= 0f ? 1f : Math.Clamp(t / duration, 0f, 1f);
-            switch (ease)
-            {
-                case Ease.Linear: return x;
-                case Ease.InQuad: return x * x;
-                case Ease.InOutQuad: return x < 0.5f ? 2 * x * x : 1 - 2 * (1 - x) * (1 - x);
-                default: return 1 - (1 - x) * (1 - x);
-            }
+            return ease == Ease.Linear ? x : 1 - (1 - x) * (1 - x);
         }
 
         protected abstract void Begin();

@@ -36,7 +36,6 @@ namespace UnityEngine
         public static event Action Quit;
         public static bool QuitRequested { get; internal set; }
         public static int ActiveSceneIndex { get; private set; } = -1;
-        public static string ActiveSceneName => ActiveSceneIndex < 0 ? "" : scenes[ActiveSceneIndex].name;
 
         /// <summary>The main thread's SynchronizationContext: awaits and socket events continue inside frames.</summary>
         public static SynchronizationContext MainThread => context;
@@ -233,8 +232,6 @@ namespace UnityEngine
             return new Coroutine();
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner) => routines.RemoveAll(r => r.owner == owner);
-
         static void Step(Routine r)
         {
             bool more;
@@ -308,7 +305,7 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static class Input
     {
@@ -424,10 +421,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public class AsyncOperation
-    {
-        public bool isDone { get; internal set; }
-    }
+    public class AsyncOperation { }
 
     public static class SceneManager
     {

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
         [SerializeField] List<Delegate> listeners = new List<Delegate>();
 
         protected void Add(Delegate d) => listeners.Add(d);
-        protected void Remove(Delegate d) => listeners.Remove(d);
         protected void Fire(params object[] args)
         {
             foreach (var d in listeners.ToArray())
@@ -31,14 +30,12 @@ namespace UnityEngine.Events
                 }
             }
         }
-        public void RemoveAllListeners() => listeners.Clear();
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
         public void Invoke() => Fire();
     }
 
@@ -46,7 +43,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
         public void Invoke(T0 arg0) => Fire(arg0);
     }
 }
