@@ -337,7 +337,10 @@ public class LudoClient : MonoBehaviour
     public async void CloseMatch()
     {
         if(!isLocalGame)
+        {
             await MultiplayerManager.Instance.CloseMatch();
+            MultiplayerManager.Instance.OnMatchDataRecive -= server.ReciveMatchDataFromServer;
+        }
         server = null;
         data = null;
         state = State.wating;

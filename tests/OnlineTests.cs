@@ -234,15 +234,38 @@ public class OnlineTests
         play.Until(() => o.Count(2) == 3);
         Assert.Equal((me, 0), (o.Board.turn, o.Board.diceIndex));
 
+        // The opponent leaves: its seat is shown as gone.
+        Assert.False(play.Shown("LeftText" + other));
+        Wait(play, o.Socket.LeaveMatchAsync(o.Match));
+        play.Until(() => play.Text("LeftText" + other) == "از بازی رفت");
+
         play.Do("click CloseMatchButton");
         play.Do("click ConfirmClose");
-        play.Until(() => o.Board.match_players[me].type == MatchData.PlayerType.offline && Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
+        play.Until(() => Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
 
         // An offline game after it starts offline.
         play.Do("click OfflineButton");
         play.Do("click StartOffline");
         play.Until(() => Engine.ActiveSceneIndex == 2 && LudoClient.instance?.state == LudoClient.State.roling);
         Assert.True(LudoClient.instance.isLocalGame);
+    }
+
+    [Fact]
+    public void ASecondMatchAfterTheFirstIsClosedGetsTheOtherPlayersMoves()
+    {
+        using var play = new Play();
+        var first = StartOnlineMatch(play);
+        play.Do("click CloseMatchButton");
+        play.Do("click ConfirmClose");
+        play.Until(() => Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
+        Wait(play, first.Socket.CloseAsync());
+
+        var o = StartOnlineMatch(play);
+        var game = LudoClient.instance;
+        var board = o.Board;
+        (board.turn, board.dice, board.diceIndex) = (1 - game.server.myIndex, new() { 1 }, -1);
+        Wait(play, o.Send(6, JsonUtility.ToJson(board)));
+        play.Until(() => o.Count(2) == 1 && game.data == o.Board);
     }
 
     [Fact]

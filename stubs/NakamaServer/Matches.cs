@@ -162,7 +162,7 @@ namespace NakamaServer
             SendBoard(match, OpUpdate);
         }
 
-        // Leave op, match_leave or a closed socket. Before the start the seat is freed; after it the seat goes offline.
+        // Leave op, match_leave or a closed socket. Before the start the seat is freed; after it the seat is left empty (empty_user).
         void LeaveSeat(Match match, Connection connection)
         {
             int seat = Array.IndexOf(match.Seats, connection);
@@ -176,7 +176,7 @@ namespace NakamaServer
             if (!match.Started) return;
 
             MatchData board = match.Board;
-            board.match_players[seat].type = MatchData.PlayerType.offline;
+            board.match_players[seat].type = MatchData.PlayerType.empty_user;
             if (board.turn == seat) PassTurn(board);
             SendBoard(match, OpUpdate);
         }
