@@ -1,4 +1,4 @@
-// A player's commands to the host: click, type, tap, key, wait, show, quit.
+// A player's commands to the host: click, type, tap, scroll, key, wait, show, quit.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 public static class Commands
 {
-    public const string Help = "commands: click NAME[#N] | type NAME TEXT | tap X Y | key escape | wait SECONDS | show | quit";
+    public const string Help = "commands: click NAME[#N] | type NAME TEXT | tap X Y | scroll NAME DY | key escape | wait SECONDS | show | quit";
 
     /// <summary>Runs one command line; gives the seconds to wait before the next one, or -1 to quit.</summary>
     public static float Run(string line, TextWriter output)
@@ -35,6 +35,16 @@ public static class Commands
                 var point = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
                 Engine.SetMousePosition(Camera.main.WorldToScreenPoint(point));
                 Board.instance.selectPiece();
+                return 0;
+            case "scroll" when words.Length == 3:
+                var scroll = Find(words[1])?.GetComponent<ScrollRect>();
+                if (scroll == null)
+                    output.WriteLine($"no scroll view: {words[1]}");
+                else
+                {
+                    scroll.content.anchoredPosition += new Vector2(0, float.Parse(words[2], CultureInfo.InvariantCulture));
+                    scroll.onValueChanged.Invoke(scroll.content.anchoredPosition);
+                }
                 return 0;
             case "key" when words.Length == 2 && words[1] == "escape":
                 Engine.PressKey(KeyCode.Escape);
@@ -60,6 +70,8 @@ public static class Commands
             output.WriteLine($"no active object: {name}");
             return;
         }
+        foreach (var handler in go.GetComponents<IPointerEnterHandler>())
+            handler.OnPointerEnter(new PointerEventData());
         var button = go.GetComponent<Button>();
         var toggle = go.GetComponent<Toggle>();
         if (button != null)
@@ -74,6 +86,8 @@ public static class Commands
         }
         foreach (var handler in go.GetComponents<IPointerClickHandler>())
             handler.OnPointerClick(new PointerEventData());
+        foreach (var handler in go.GetComponents<IPointerExitHandler>())
+            handler.OnPointerExit(new PointerEventData());
     }
 
     /// <summary>Active objects in hierarchy order, each named NAME or, for the N-th of a name, NAME#N.</summary>
@@ -113,6 +127,9 @@ public static class Commands
                 output.WriteLine($"{name}: button{(button.interactable ? "" : " (disabled)")}");
             else if (text != null)
                 output.WriteLine($"{name}: {text}");
+            var image = go.GetComponent<Image>();
+            if (image != null && image.enabled && image.sprite != null)
+                output.WriteLine($"{name}: image {image.sprite.name}");
         }
     }
 }

@@ -1,5 +1,5 @@
 // The game's host: it does Unity's part on the stand-in engine. It registers the scenes, loads the
-// loading scene, runs about 60 frames a second and runs a player's typed commands between frames.
+// loading scene, runs about 60 frames a second and runs a player's typed commands, one a frame.
 // Usage: dotnet run --project example [-- --port N]   (or NAKAMA_PORT; the server is on 127.0.0.1)
 using System;
 using System.Collections.Concurrent;
@@ -36,7 +36,7 @@ public static class Program
             double now = clock.Elapsed.TotalSeconds;
             Engine.Frame((float)(now - last));
             last = now;
-            while (now >= waitUntil && lines.TryTake(out var line))
+            if (now >= waitUntil && lines.TryTake(out var line))
             {
                 float wait = Commands.Run(line, Console.Out);
                 if (wait < 0)

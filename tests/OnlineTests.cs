@@ -149,6 +149,19 @@ public class OnlineTests
     }
 
     [Fact]
+    public void ScrollingTheDiceListShrinksTheEntriesNearItsEdges()
+    {
+        using var play = new Play();
+        OpenShop(play);
+        var dice = Commands.Find("DiceContent(Clone)").GetComponent<Dice_Content>().Content.transform;
+        Assert.Equal(1200, dice.localScale.x);
+        play.Do("scroll DiceScroll 350"); // 150 below the top edge
+        Assert.Equal(450, dice.localScale.x, 3);
+        play.Do("scroll DiceScroll -650"); // 200 above the bottom edge
+        Assert.Equal(600, dice.localScale.x, 3);
+    }
+
+    [Fact]
     public void ThePiecesShopBuysAndEquipsTheNextRing()
     {
         using var play = new Play();

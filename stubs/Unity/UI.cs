@@ -139,6 +139,17 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>A scroll view: the host moves its content and raises onValueChanged with the content's position.</summary>
+    public class ScrollRect : Behaviour
+    {
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+
+        public RectTransform content;
+        [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        public ScrollRectEvent onValueChanged => m_OnValueChanged;
+    }
+
     public class HorizontalLayoutGroup : Behaviour
     {
         [field: SerializeField] public float spacing { get; set; }
