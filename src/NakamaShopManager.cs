@@ -57,6 +57,7 @@ public class NakamaShopManager : MonoBehaviour
 
         GetComponent<PanelScript>().SetActive(false);
         MainMenuManager.Instance.firstMenu.SetActive(true);
+        MainMenuManager.Instance.UpdateProfile();
 
     }
 

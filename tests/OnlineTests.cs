@@ -175,8 +175,9 @@ public class OnlineTests
         Assert.Equal((900, 1), (player.coin, player.active_MiddleId));
         Assert.Contains(2, Mm.inventory.rings);
 
-        // Opened again, the shop shows its first tab.
+        // Back in the menu the header shows the new ring; opened again, the shop shows its first tab.
         play.Do("click ShopBack");
+        Assert.Equal("ring2", Commands.Find("ProfileRing").GetComponent<Image>().sprite.name);
         play.Do("click ShopButton");
         Assert.True(play.Shown("DicePage") && !play.Shown("PiecesPage"));
     }
