@@ -226,6 +226,14 @@ public class OnlineTests
         Assert.Equal(MultiplayerManager.State.mainMenuOnline, Mm.state);
     }
 
+    // The game leaves its match and is back in the main menu.
+    static void CloseGame(Play play)
+    {
+        play.Do("click CloseMatchButton");
+        play.Do("click ConfirmClose");
+        play.Until(() => Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
+    }
+
     [Fact]
     public void AFoundMatchIsPlayedBothWaysUntilTheGameLeaves()
     {
@@ -253,9 +261,7 @@ public class OnlineTests
         Wait(play, o.Socket.LeaveMatchAsync(o.Match));
         play.Until(() => play.Text("LeftText" + other) == "از بازی رفت");
 
-        play.Do("click CloseMatchButton");
-        play.Do("click ConfirmClose");
-        play.Until(() => Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
+        CloseGame(play);
 
         // An offline game after it starts offline.
         play.Do("click OfflineButton");
@@ -269,9 +275,9 @@ public class OnlineTests
     {
         using var play = new Play();
         var first = StartOnlineMatch(play);
-        play.Do("click CloseMatchButton");
-        play.Do("click ConfirmClose");
-        play.Until(() => Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
+        int me = LudoClient.instance.server.myIndex;
+        CloseGame(play);
+        play.Until(() => first.Board.match_players[me].type == MatchData.PlayerType.empty_user);
         Wait(play, first.Socket.CloseAsync());
 
         var o = StartOnlineMatch(play);
