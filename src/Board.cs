@@ -93,7 +93,8 @@ public class Board : MonoBehaviour
                     {
                         if (forced)
                         {
-                            piece.position = road[newPieceSteps].position;
+                            piece.position = road[newPieceSteps - 1].position;
+                            piece.location = road[newPieceSteps - 1];
                             continue;
                         }
                         if (lastPieceStep == 0)

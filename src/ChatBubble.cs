@@ -18,6 +18,7 @@ public class ChatBubble : MonoBehaviour
     {
         text.text = message.text;
         panel.SetActive(true);
+        StopAllCoroutines();
         StartCoroutine(disable());
     }
 

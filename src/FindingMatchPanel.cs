@@ -5,8 +5,7 @@ using UnityEngine;
     public class FindingMatchPanel : MonoBehaviour
     {
         [SerializeField] PanelScript loadingPanel;
-    // Start is called before the first frame update
-    void Start()
+    void OnEnable()
     {
         MultiplayerManager.Instance.OnChecngeState += OnChangeState;
     }

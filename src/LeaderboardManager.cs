@@ -41,7 +41,7 @@ public class LeaderboardManager : MonoBehaviour
     {
         var data = await MultiplayerManager.Instance.GetLeaderboard(new LeaderboardRequest()
         {
-            ids = new List<string>() { "bucketed_weekly" },
+            ids = new List<string>() { "bucketed_seasonly" },
             bucketSize = 10
         });
 

@@ -122,7 +122,7 @@ public class LudoClient : MonoBehaviour
         }
         else
         {
-            server.logs.Add(data);
+            server.logs.Add(JsonUtility.FromJson<MatchData>(dataJson));
             dataQueue.Add(JsonUtility.FromJson<MatchData>(dataJson));
             print(dataJson);
 
@@ -273,7 +273,7 @@ public class LudoClient : MonoBehaviour
         }
         MatchData oldData = data;
         var newData = dataQueue[0];
-        Debug.Log("new data = " + newData.turn + "_last data = " + oldData.turn);
+        Debug.Log("new data = " + newData.turn + "_last data = " + oldData?.turn);
 
         Timer.Instance.StartTimer(newData.turnTime, newData.turn);
 

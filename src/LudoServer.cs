@@ -311,7 +311,7 @@ public class LudoServer
             else
             {
                 int endOfDice = dice - nextPosSteps;
-                if (endOfDice < 4)
+                if (endOfDice <= 4)
                 {
                     endOfDice = 40 + (endOfDice + data.turn * 4);
                     return endOfDice;

@@ -66,9 +66,9 @@ public class MultiplayerManager : MonoBehaviour
             {
                 OnChecngeState?.Invoke(_state, value);
             }
-            catch
+            catch (Exception e)
             {
-                Debug.Log("error to change state");
+                Debug.Log("error to change state: " + e);
             }
             _state = value;
         }
@@ -218,10 +218,14 @@ public class MultiplayerManager : MonoBehaviour
         {
             match = await NakamaManager.Instance.Socket.JoinMatchAsync(avalableMatches.matchIds[0]);
             print(match.Label);
+            if (state == State.mainMenuOnline)
+                await CloseMatch();
         }
         catch (System.Exception e)
         {
             print("Join match rejected : " + e.Message);
+            state = State.mainMenuOnline;
+            ErrorHandler.Instance.ShowError(new ServerException(ServerException.ErrorCode.MakeOrJoinMatchError, e.Message));
         }
     }
 
@@ -240,9 +244,9 @@ public class MultiplayerManager : MonoBehaviour
 
     #region tovechiz
 
-    public void SendCustomData(MatchData custom)
+    public async void SendCustomData(MatchData custom)
     {
-        SendMatchMessage(JsonUtility.ToJson(custom), OpCode.CUSTOM);
+        await SendMatchMessage(JsonUtility.ToJson(custom), OpCode.CUSTOM);
     }
 
     #endregion
@@ -250,8 +254,11 @@ public class MultiplayerManager : MonoBehaviour
     #region  Match Message
     public async Task CloseMatch()
     {
-        await SendLeaveMessage();
-        await NakamaManager.Instance.Socket.LeaveMatchAsync(match.Id);
+        if (match != null)
+        {
+            await SendLeaveMessage();
+            await NakamaManager.Instance.Socket.LeaveMatchAsync(match.Id);
+        }
         Debug.Log("Successfully left the match.");
         match = null;
         state = State.mainMenuOnline;

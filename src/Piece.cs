@@ -54,11 +54,13 @@ public class Piece : MonoBehaviour
     }
 
     bool isGlowActive;
+    Sequence glow;
     public void Selectable()
     {
         isGlowActive = true;
         Glow.enabled = true;
-        Sequence glow = DOTween.Sequence();
+        glow?.Kill();
+        glow = DOTween.Sequence();
 
         glow.Append(Glow.transform.DOScale(GlowOriginalSize * 1.1f, GlowTransformDuration));
         glow.Append(Glow.transform.DOScale(GlowOriginalSize, GlowTransformDuration));

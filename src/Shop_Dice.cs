@@ -91,12 +91,14 @@ public class Shop_Dice : MonoBehaviour
 
     public void inspect(Dice_Content content)
     {
-        // Selecting the entry that is already inspected calls Stop and returns. Any other entry
+        // Selecting the entry that is already inspected calls Stop, forgets it and returns, so the
+        // next selection of it rotates it again. Any other entry
         // stops the previous one before its own Rotate starts, so only one entry rotates at a
         // time.
         if (CurrentInspecting == content)
         {
             CurrentInspecting.Stop();
+            CurrentInspecting = null;
             return;
         }
         if (CurrentInspecting != null)

@@ -301,7 +301,7 @@ public class Shop_Pieces : MonoBehaviour
                     MainMenuManager.Instance.balance.UpdateBalance(result.new_coin);
                     _Rings[ring].SetAsBuyed();
                     _Middles[middle].SetAsBuyed();
-                    Equip(current_ring_index, current_middle_index);
+                    Equip(ring, middle);
                     break;
                 case NakamaShopManager.BuyResultType.CoinNotEnough:
                     var Popup = Instantiate(MainMenuManager.Instance.notEnoughCoin, MainMenuManager.Instance.transform);

@@ -19,6 +19,7 @@ public class Steps : MonoBehaviour
     public void StepInside(int PlayerIndex)
     {
         HasStep = true;
+        Effect.DOKill();
         Effect.enabled = true;
         Effect.color = Colors.GetNormalColor(PlayerIndex);
     }

@@ -34,6 +34,13 @@ public class OfflineGameTests
         Assert.Equal(1, server.data.match_players[0].pieces[0]);
         Assert.Equal(Board.instance.road[0].position, (Vector3)PieceAt(0, 0));
         Assert.Contains("Roll: button", play.Show());
+
+        // A piece steps onto a square while the last one's light there still fades out: it stays lit.
+        var step = Board.instance.road[0].GetComponent<Steps>();
+        step.StepOutSide();
+        step.StepInside(0);
+        play.Frames(1.5f);
+        Assert.True(step.GetComponentInChildren<SpriteRenderer>().enabled);
     }
 
     [Fact]

@@ -142,6 +142,11 @@ public class OnlineTests
         play.Do("click Inspect");
         play.Frames(0.5f);
         Assert.NotEqual(inspected.OriginalContentRotate, inspected.Content.transform.rotation);
+        play.Do("click Inspect"); // stops it
+        var stopped = inspected.Content.transform.rotation;
+        play.Do("click Inspect");
+        play.Frames(0.5f);
+        Assert.NotEqual(stopped, inspected.Content.transform.rotation);
 
         Wait(play, MainMenuManager.Instance.balance.UpdateBalance());
         play.Do("click " + ApplyOfDice(3));
@@ -170,7 +175,8 @@ public class OnlineTests
         play.Do("click PiecesTab");
         play.Do("click RingRight");
         play.Until(() => play.Text("ApplyPiecesText") == "خرید با 100");
-        play.Do("click ApplyPieces");
+        Commands.Run("click ApplyPieces", System.IO.TextWriter.Null);
+        play.Do("click RingLeft"); // before the server's answer: the pair bought is still the one equipped
         play.Until(() => player.active_RingId == 2);
         Assert.Equal((900, 1), (player.coin, player.active_MiddleId));
         Assert.Contains(2, Mm.inventory.rings);
@@ -185,7 +191,7 @@ public class OnlineTests
     // The second player: a plain Nakama client; its match data is collected off its socket thread.
     sealed class Opponent
     {
-        public ISession Session; public ISocket Socket; public IMatch Match;
+        public Client Client; public ISession Session; public ISocket Socket; public IMatch Match;
         public readonly ConcurrentQueue<(long op, string json)> Received = new();
         public int Count(long op) => Received.Count(m => m.op == op);
         public Task Send(long op, string json) => Socket.SendMatchStateAsync(Match.Id, op, json);
@@ -199,17 +205,26 @@ public class OnlineTests
         play.Until(() => play.Shown("FindingMatch"));
     }
 
+    static Opponent Connect(Play play, string id)
+    {
+        var o = new Opponent { Client = NewClient(play) };
+        o.Session = play.Await(o.Client.AuthenticateCustomAsync(id));
+        o.Socket = Socket.From(o.Client);
+        o.Socket.ReceivedMatchState += s => o.Received.Enqueue((s.OpCode, Encoding.UTF8.GetString(s.State)));
+        Wait(play, o.Socket.ConnectAsync(o.Session));
+        return o;
+    }
+
+    // The match that find_match gives this player in the cheapest tier.
+    static string Find(Play play, Opponent o) =>
+        (string)JObject.Parse(play.Await(o.Client.RpcAsync(o.Session, "find_match", "{\"type\":1}")).Payload)["matchIds"][0];
+
     // The game looks for a match of the cheapest tier; the opponent joins it, and START opens the game scene.
     static Opponent StartOnlineMatch(Play play)
     {
         FindMatch(play);
-        var client = NewClient(play);
-        var o = new Opponent { Session = play.Await(client.AuthenticateCustomAsync("opponent")) };
-        o.Socket = Socket.From(client);
-        o.Socket.ReceivedMatchState += s => o.Received.Enqueue((s.OpCode, Encoding.UTF8.GetString(s.State)));
-        Wait(play, o.Socket.ConnectAsync(o.Session));
-        var found = play.Await(client.RpcAsync(o.Session, "find_match", "{\"type\":1}"));
-        o.Match = play.Await(o.Socket.JoinMatchAsync((string)JObject.Parse(found.Payload)["matchIds"][0]));
+        var o = Connect(play, "opponent");
+        o.Match = play.Await(o.Socket.JoinMatchAsync(Find(play, o)));
         play.Until(() => o.Count(1) == 1 && Engine.ActiveSceneIndex == 2 && LudoClient.instance?.state == LudoClient.State.roling);
         return o;
     }
@@ -223,6 +238,37 @@ public class OnlineTests
         play.Until(() => System.DateTime.Now > later); // a player's click comes after the join has gone through
         play.Do("click CancelFinding");
         play.Until(() => !play.Shown("FindingMatch") && play.Shown("OnlineMenu"));
+        Assert.Equal(MultiplayerManager.State.mainMenuOnline, Mm.state);
+
+        // A click while the join is still on its way: once in, the game leaves, so the next player finds the match empty.
+        play.Do("click FindMatcha");
+        play.Until(() => play.Shown("FindingMatch"));
+        play.Do("click CancelFinding");
+        Assert.Equal(MultiplayerManager.State.mainMenuOnline, Mm.state);
+        later = System.DateTime.Now.AddSeconds(0.5);
+        play.Until(() => System.DateTime.Now > later);
+        var o = Connect(play, "opponent");
+        o.Match = play.Await(o.Socket.JoinMatchAsync(Find(play, o)));
+        Assert.Empty(o.Match.Presences);
+    }
+
+    [Fact]
+    public void AMatchThatFillsBeforeTheJoinShowsTheErrorAndTheOnlineMenu()
+    {
+        using var play = new Play();
+        var (a, b) = (Connect(play, "a"), Connect(play, "b"));
+        var match = Find(play, a);
+        a.Match = play.Await(a.Socket.JoinMatchAsync(match));
+        Assert.Equal(match, Find(play, b));
+        play.Do("click OnlineButton");
+        Commands.Run("click FindMatcha", System.IO.TextWriter.Null);
+        Mm.playerData.coin = 0;
+        play.Until(() => Mm.playerData.coin == 1000); // the wallet is in and find_match has gone out
+        System.Threading.Thread.Sleep(500); // the server answers the game with the same match
+        Task.Run(() => b.Socket.JoinMatchAsync(match)).Wait();
+        play.Until(() => play.Shown("MenuErrorPanel"));
+        Assert.Equal("Match is full.", play.Text("MenuErrorText"));
+        Assert.True(play.Shown("OnlineMenu") && !play.Shown("FindingMatch"));
         Assert.Equal(MultiplayerManager.State.mainMenuOnline, Mm.state);
     }
 

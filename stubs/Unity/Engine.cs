@@ -232,6 +232,8 @@ namespace UnityEngine
             return new Coroutine();
         }
 
+        internal static void StopCoroutines(MonoBehaviour owner) => routines.RemoveAll(r => r.owner == owner);
+
         static void Step(Routine r)
         {
             bool more;
