@@ -265,7 +265,8 @@ public class OnlineTests
         Mm.playerData.coin = 0;
         play.Until(() => Mm.playerData.coin == 1000); // the wallet is in and find_match has gone out
         System.Threading.Thread.Sleep(500); // the server answers the game with the same match
-        Task.Run(() => b.Socket.JoinMatchAsync(match)).Wait();
+        var full = Task.Run(() => b.Socket.JoinMatchAsync(match)); // joins off the game's frames
+        System.Threading.SpinWait.SpinUntil(() => full.IsCompleted);
         play.Until(() => play.Shown("MenuErrorPanel"));
         Assert.Equal("Match is full.", play.Text("MenuErrorText"));
         Assert.True(play.Shown("OnlineMenu") && !play.Shown("FindingMatch"));
