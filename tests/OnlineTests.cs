@@ -241,12 +241,13 @@ public class OnlineTests
         Assert.Equal(MultiplayerManager.State.mainMenuOnline, Mm.state);
 
         // A click while the join is still on its way: once in, the game leaves, so the next player finds the match empty.
-        play.Do("click FindMatcha");
+        int changes = 0;
+        Mm.OnChecngeState += (_, _) => changes++;
+        Commands.Run("click FindMatcha", System.IO.TextWriter.Null);
         play.Until(() => play.Shown("FindingMatch"));
-        play.Do("click CancelFinding");
-        Assert.Equal(MultiplayerManager.State.mainMenuOnline, Mm.state);
-        later = System.DateTime.Now.AddSeconds(0.5);
-        play.Until(() => System.DateTime.Now > later);
+        Commands.Run("click CancelFinding", System.IO.TextWriter.Null); // no frame since the join went out
+        Assert.Equal((MultiplayerManager.State.mainMenuOnline, 2), (Mm.state, changes));
+        play.Until(() => changes == 3); // the join is back and the game has left
         var o = Connect(play, "opponent");
         o.Match = play.Await(o.Socket.JoinMatchAsync(Find(play, o)));
         Assert.Empty(o.Match.Presences);
@@ -260,13 +261,14 @@ public class OnlineTests
         var match = Find(play, a);
         a.Match = play.Await(a.Socket.JoinMatchAsync(match));
         Assert.Equal(match, Find(play, b));
+        Mm.OnChecngeState += (_, now) => // the other player takes the last seat between the game's find_match and its join
+        {
+            if (now != MultiplayerManager.State.lookingForGame) return;
+            var full = Task.Run(() => b.Socket.JoinMatchAsync(match));
+            System.Threading.SpinWait.SpinUntil(() => full.IsCompleted);
+        };
         play.Do("click OnlineButton");
-        Commands.Run("click FindMatcha", System.IO.TextWriter.Null);
-        Mm.playerData.coin = 0;
-        play.Until(() => Mm.playerData.coin == 1000); // the wallet is in and find_match has gone out
-        System.Threading.Thread.Sleep(500); // the server answers the game with the same match
-        var full = Task.Run(() => b.Socket.JoinMatchAsync(match)); // joins off the game's frames
-        System.Threading.SpinWait.SpinUntil(() => full.IsCompleted);
+        play.Do("click FindMatcha");
         play.Until(() => play.Shown("MenuErrorPanel"));
         Assert.Equal("Match is full.", play.Text("MenuErrorText"));
         Assert.True(play.Shown("OnlineMenu") && !play.Shown("FindingMatch"));
