@@ -127,12 +127,12 @@ public class LudoClient : MonoBehaviour
             print(dataJson);
 
             if (!applingResult)
-                er();
+                ApplyNextData();
         }
 
     }
     List<MatchData> dataQueue = new List<MatchData>();
-    void er()
+    void ApplyNextData()
     {
         if (!gameStarted)
             return;// wait for match data
@@ -162,7 +162,7 @@ public class LudoClient : MonoBehaviour
 
             if (dataQueue.Count > 0)
             {
-                er();
+                ApplyNextData();
             }
             else
             {
