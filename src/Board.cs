@@ -126,7 +126,7 @@ public class Board : MonoBehaviour
                         }
 
                         Sequence seq2 = DOTween.Sequence();
-                        int home = player == 0 ? 40 : player * 10;
+                        int home = player == 0 ? 40 : player * LudoServer.RoadLength;
                         seq2.Append(Move(piece, road, lastPieceStep, home));
 
                         seq2.Append(Move(piece, finish[player].list, 0, newPieceSteps + 1));
