@@ -40,7 +40,7 @@ public class Chatbox : MonoBehaviour
         foreach (var item in categories)
         {
             Instantiate(menuTitle, contetnParent).Init(item.name);
-            Transform messagesParent = Instantiate(messageListParent, contetnParent) as Transform;
+            Transform messagesParent = Instantiate(messageListParent, contetnParent);
             foreach (var msg in item.messages)
             {
                 Instantiate(messageBtn, messagesParent).Init(messages.Count, msg.text);

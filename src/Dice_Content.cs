@@ -34,7 +34,7 @@ public class Dice_Content : MonoBehaviour
         OriginalContentRotate = Content.transform.rotation;
         SetPrice();
         CheckForEquiption();
-        NameText.text = name.ToString();
+        NameText.text = name;
     }
     public void SetPrice()
     {

@@ -62,11 +62,10 @@ public class LeaderboardManager : MonoBehaviour
             {
                 items[j].init(result[j]);
             }
-            var pointer = j;
-            while (items.Count > pointer)
+            while (items.Count > j)
             {
-                Destroy(items[pointer].gameObject);
-                items.RemoveAt(pointer);
+                Destroy(items[j].gameObject);
+                items.RemoveAt(j);
             }
         }
         else

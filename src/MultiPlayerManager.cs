@@ -85,7 +85,7 @@ public class MultiplayerManager : MonoBehaviour
     void Start()
     {
         Instance = this;
-        NakamaManager.Instance.onConnected += Instance_onConnected; ;
+        NakamaManager.Instance.onConnected += Instance_onConnected;
         NakamaManager.Instance.onDisconnected += Disconnected;
     }
     async void Instance_onConnected()

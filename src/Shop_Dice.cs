@@ -43,15 +43,12 @@ public class Shop_Dice : MonoBehaviour
 
     public void init()
     {
-        int i = 0;
         foreach (var dice in GameManager.Instance.skins.dices)
         {
             var content = Instantiate(Content, contentPlaceHolder);
 
             content.init(dice.id, dice.content, dice.price, dice.name);
             Contents.Add(content);
-
-            i++;
         }
 
         // Find returns null when no entry matches the active dice id, and Equip then skips the
