@@ -242,7 +242,7 @@ public class MultiplayerManager : MonoBehaviour
         }
     }
 
-    #region tovechiz
+    #region Custom Data
 
     public async void SendCustomData(MatchData custom)
     {
@@ -341,9 +341,9 @@ public class MultiplayerManager : MonoBehaviour
 
         try
         {
-            var getUserRequest = await NakamaManager.Instance.SendRPC("get_wallet", "{}");
-            var profile = JsonParser.FromJson<Wallet>(getUserRequest.Payload);
-            return profile;
+            var getWalletRequest = await NakamaManager.Instance.SendRPC("get_wallet", "{}");
+            var wallet = JsonParser.FromJson<Wallet>(getWalletRequest.Payload);
+            return wallet;
         }
         catch (Exception e)
         {
@@ -373,8 +373,8 @@ public class MultiplayerManager : MonoBehaviour
         {
 
             var request = await NakamaManager.Instance.SendRPC("get_inventory", "{}");
-            var shopData = JsonConvert.DeserializeObject<List<NakamaShopManager.GetInventoryResult>>(request.Payload);
-            inventory.InsertData(shopData);
+            var inventoryData = JsonConvert.DeserializeObject<List<NakamaShopManager.GetInventoryResult>>(request.Payload);
+            inventory.InsertData(inventoryData);
         }
         catch (Exception e)
         {
@@ -390,8 +390,8 @@ public class MultiplayerManager : MonoBehaviour
 
 
             var requestString = JsonConvert.SerializeObject(request);
-            var getUserRequest = await NakamaManager.Instance.SendRPC("get_bucket_records", requestString);
-            var result = JsonConvert.DeserializeObject<List<LeaderboardItemData>>(getUserRequest.Payload);
+            var getRecordsRequest = await NakamaManager.Instance.SendRPC("get_bucket_records", requestString);
+            var result = JsonConvert.DeserializeObject<List<LeaderboardItemData>>(getRecordsRequest.Payload);
             return result;
         }
         catch (Exception e) { throw new ServerException(ServerException.ErrorCode.GetLeaderbord, e.Message); }
@@ -402,8 +402,8 @@ public class MultiplayerManager : MonoBehaviour
         {
 
             var jsonData = JsonConvert.SerializeObject(data);
-            var getUserRequest = await NakamaManager.Instance.SendRPC("update_display_name", jsonData);
-            playerData.displayName = getUserRequest.Payload.Trim('\"');
+            var updateNameRequest = await NakamaManager.Instance.SendRPC("update_display_name", jsonData);
+            playerData.displayName = updateNameRequest.Payload.Trim('\"');
         }
         catch (Exception e) { throw new ServerException(ServerException.ErrorCode.UpdateDisplayNameError, e.Message); }
     }
