@@ -1,5 +1,5 @@
 // The loading scene's choices, the main menu's header, navigation and settings, and what every
-// scene shows (J3, J5, J6, J7, J17, J18).
+// scene shows.
 using Nakama.Helpers;
 using UnityEngine;
 using UnityEngine.SceneManagement;

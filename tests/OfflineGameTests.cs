@@ -1,4 +1,4 @@
-// J12: the offline game, from the main menu's offline panel, played by tapping the board.
+// The offline game, from the main menu's offline panel, played by tapping the board.
 using System.Linq;
 using UnityEngine;
 using Xunit;

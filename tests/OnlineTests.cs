@@ -1,4 +1,4 @@
-// The online jobs on the stand-in server: J1, J2, J4, J8-J11, and J13-J16 with a second, plain Nakama client.
+// The online jobs on the stand-in server, with a second, plain Nakama client.
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Text;
