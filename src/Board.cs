@@ -91,13 +91,7 @@ public class Board : MonoBehaviour
 
                     if (newPieceSteps <= 40)
                     {
-                        if (forced)
-                        {
-                            piece.position = road[newPieceSteps - 1].position;
-                            piece.location = road[newPieceSteps - 1];
-                            continue;
-                        }
-                        if (lastPieceStep == 0)
+                        if (forced || lastPieceStep == 0)
                         {
                             piece.position = road[newPieceSteps - 1].position;
                             piece.location = road[newPieceSteps - 1];
