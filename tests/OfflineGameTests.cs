@@ -58,9 +58,7 @@ public class OfflineGameTests
         play.Until(() => server.data.turn == 0 && LudoClient.instance.state == LudoClient.State.roling, 30);
 
         // The next game without robots has none.
-        play.Do("click CloseMatchButton");
-        play.Do("click ConfirmClose");
-        play.Until(() => Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
+        play.CloseGame();
         StartOffline(play);
         Assert.Equal(MatchData.PlayerType.active, LudoClient.instance.server.data.match_players[1].type);
     }

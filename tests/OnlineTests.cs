@@ -275,14 +275,6 @@ public class OnlineTests
         Assert.Equal(MultiplayerManager.State.mainMenuOnline, Mm.state);
     }
 
-    // The game leaves its match and is back in the main menu.
-    static void CloseGame(Play play)
-    {
-        play.Do("click CloseMatchButton");
-        play.Do("click ConfirmClose");
-        play.Until(() => Engine.ActiveSceneIndex == 1 && play.Shown("FirstMenu"));
-    }
-
     [Fact]
     public void AFoundMatchIsPlayedBothWaysUntilTheGameLeaves()
     {
@@ -310,7 +302,7 @@ public class OnlineTests
         Wait(play, o.Socket.LeaveMatchAsync(o.Match));
         play.Until(() => play.Text("LeftText" + other) == "از بازی رفت");
 
-        CloseGame(play);
+        play.CloseGame();
 
         // An offline game after it starts offline.
         play.Do("click OfflineButton");
@@ -325,7 +317,7 @@ public class OnlineTests
         using var play = new Play();
         var first = StartOnlineMatch(play);
         int me = LudoClient.instance.server.myIndex;
-        CloseGame(play);
+        play.CloseGame();
         play.Until(() => first.Board.match_players[me].type == MatchData.PlayerType.empty_user);
         Wait(play, first.Socket.CloseAsync());
 

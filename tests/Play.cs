@@ -82,6 +82,14 @@ public sealed class Play : IDisposable
 
     public bool Shown(string name) => Commands.Find(name) != null;
 
+    // The game is closed from its scene and is back in the main menu.
+    public void CloseGame()
+    {
+        Do("click CloseMatchButton");
+        Do("click ConfirmClose");
+        Until(() => Engine.ActiveSceneIndex == 1 && Shown("FirstMenu"));
+    }
+
     public void Dispose()
     {
         Engine.Reset();
